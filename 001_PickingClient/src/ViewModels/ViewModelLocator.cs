@@ -1,8 +1,8 @@
 using System;
 using GalaSoft.MvvmLight.Ioc;
-using Microsoft.Practices.ServiceLocation;
-using PickingClient.Navigation;
-using PickingClient.Services;
+using CommonServiceLocator;
+using PickingManager.Navigation;
+using PickingManager.Services;
 using Microsoft.WindowsAzure.MobileServices;
 using PickingClient.Services.Bluetooth;
 using Windows.Storage.Streams;
@@ -22,7 +22,7 @@ namespace PickingClient.ViewModels
         /// </summary>
         protected void Register<TInterface, TClass>(bool createInstanceImmediately = false)
             where TInterface : class
-            where TClass : class
+            where TClass : class, TInterface
         {
             if (!SimpleIoc.Default.IsRegistered<TInterface>())
                 SimpleIoc.Default.Register<TInterface, TClass>(createInstanceImmediately);
@@ -64,7 +64,7 @@ namespace PickingClient.ViewModels
             // Client creation is deferred until the first request for the interface.
             Register<IMobileServiceClient>(() => 
                 new MobileServiceClient(
-                    "https://pickingservice.example/",
+                    Environment.GetEnvironmentVariable("PICKING_SERVICE_URL") ?? "https://pickingservice.example/",
                     "YOUR_APPLICATION_KEY"));
 
             Register<DeviceScanner>(() => new BluetoothBarcodeReader(1, true, ByteOrder.LittleEndian, InputStreamOptions.None));

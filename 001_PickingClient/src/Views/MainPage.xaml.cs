@@ -1,4 +1,4 @@
-using PickingClient.Common;
+using PickingManager.Common;
 
 // The Blank Page item template is documented at http://go.microsoft.com/fwlink/?LinkId=234238
 

@@ -9,13 +9,9 @@ using Windows.UI.Core;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;
 using Windows.UI.Xaml.Data;
-using Windows.UI.Xaml.Input;
-using Windows.UI.Xaml.Media;
 using Windows.UI.Xaml.Navigation;
-using Windows.UI.Xaml.Shapes;
 using System.Windows.Input;
 using GalaSoft.MvvmLight.Command;
-using Windows.UI.Xaml.Media.Animation;
 
 namespace PickingManager.Common
 {
@@ -95,6 +91,15 @@ namespace PickingManager.Common
             }
         }
         private RelayCommand refreshButtonCommand;
+
+        /// <summary>
+        /// Loads the page's state again as an arrival does, so its view model is activated again with the last
+        /// navigation parameter.
+        /// </summary>
+        private void Refresh()
+        {
+            this.NavigationHelper.Refresh();
+        }
 
         /// <summary>
         /// Gets an implementation of <see cref="NavigationHelper"/> designed to be

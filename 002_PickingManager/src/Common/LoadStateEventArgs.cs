@@ -8,3 +8,31 @@ namespace PickingManager.Common
     /// page.</param>
     public delegate void LoadStateEventHandler(object sender, LoadStateEventArgs e);
 }
+
+namespace PickingManager.Common
+{
+    using System;
+    using System.Collections.Generic;
+
+    /// <summary>
+    /// Event data for the LoadState event.
+    /// </summary>
+    public class LoadStateEventArgs : EventArgs
+    {
+        public LoadStateEventArgs(object navigationParameter, Dictionary<string, object> pageState)
+        {
+            this.NavigationParameter = navigationParameter;
+            this.PageState = pageState;
+        }
+
+        /// <summary>
+        /// The parameter passed to Frame.Navigate when this page was reached.
+        /// </summary>
+        public object NavigationParameter { get; private set; }
+
+        /// <summary>
+        /// The page's state, as SaveState left it.
+        /// </summary>
+        public Dictionary<string, object> PageState { get; private set; }
+    }
+}

@@ -1,41 +1,61 @@
-using System;
-
 namespace PickingManager.Services
 {
+
+    using Windows.UI.Xaml;
+    using Windows.UI.Xaml.Controls;
+
     /// <summary>
-    /// The navigation service.
+    /// Navigates pages given its type.
     /// </summary>
-    public class NavigationService : INavigationService
-    {
-        #region INavigationService
-
+    /// <seealso cref="PickingManager.Services.INavigationService" />
+	public class NavigationService : INavigationService
+	{
         /// <summary>
-        /// Navigates to specific page.
+        /// Navigates to a specified page using its type.
         /// </summary>
-        /// <param name="sourcePageType">The source page type.</param>
-        public void Navigate(Type sourcePageType)
+        /// <param name="sourcePageType">Type of the page.</param>
+        public void Navigate(System.Type sourcePageType)
         {
-            ((Windows.UI.Xaml.Controls.Frame)Windows.UI.Xaml.Window.Current.Content).Navigate(sourcePageType);
+            // The Frame is found through the current window's root content; if that root is not a
+            // Frame the call silently does nothing.
+            Frame frame = Window.Current.Content as Frame;
+            if (frame != null)
+            {
+                // Navigates without a parameter, so the target page receives null in
+                // NavigationEventArgs.Parameter.
+                frame.Navigate(sourcePageType);
+            }
         }
 
         /// <summary>
-        /// Navigates to specific page.
+        /// Navigates to a specified page using its type and a navigation parameter.
         /// </summary>
-        /// <param name="sourcePageType">The source page type.</param>
-        /// <param name="parameter">The parameter passed to the page.</param>
-        public void Navigate(Type sourcePageType, object parameter)
+        /// <param name="sourcePageType">Type of the page.</param>
+        /// <param name="parameter">Navigation parameter of the Target Page: NavigationEventArgs.Parameter</param>
+        public void Navigate(System.Type sourcePageType, object parameter)
         {
-            ((Windows.UI.Xaml.Controls.Frame)Windows.UI.Xaml.Window.Current.Content).Navigate(sourcePageType, parameter);
+            Frame frame = Window.Current.Content as Frame;
+            if (frame != null)
+            {
+                // The parameter reaches the target page as NavigationEventArgs.Parameter.
+                frame.Navigate(sourcePageType, parameter);
+            }
         }
 
-        /// <summary>
-        /// Goes back to the previous page.
-        /// </summary>
-        public void GoBack()
-        {
-            ((Windows.UI.Xaml.Controls.Frame)Windows.UI.Xaml.Window.Current.Content).GoBack();
-        }
+	    /// <summary>
+	    /// Goes to the last page in the navigation stack.
+	    /// </summary>
+		public void GoBack()
+		{
+			Frame frame = Window.Current.Content as Frame;
+			if (frame != null)
+			{
+				// Not guarded by CanGoBack, so an empty back stack throws.
+				frame.GoBack();
+			}
+		}
 
-        #endregion INavigationService
+
+
     }
 }

@@ -2,7 +2,8 @@ using GalaSoft.MvvmLight.Messaging;
 using System;
 using System.Threading.Tasks;
 using Windows.System;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
+using PickingManager.Services;
 
 namespace PickingClient.Services.Bluetooth
 {

@@ -1,0 +1,12 @@
+namespace PickingClient.Services.Bluetooth
+{
+    public enum DeviceScannerState
+    {
+        Disconnected,
+        Connected,
+        ConnectionFailed,
+        DeviceNotFound,
+        BluetoothDisabled,
+        Error,
+    }
+}
