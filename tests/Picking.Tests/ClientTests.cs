@@ -149,7 +149,7 @@ namespace Picking.Tests
         }
 
         [Fact]
-        public void DeviceNotFoundShowsADialogThenRetries()
+        public async Task DeviceNotFoundShowsADialogThenRetries()
         {
             Environment.SetEnvironmentVariable("BLUETOOTH_DEVICES", "Altro=127.0.0.1:1");
             var connecting = manager.ConnectAsync("CS3070");
@@ -159,11 +159,11 @@ namespace Picking.Tests
             Answer("");
 
             scanner.WaitConnected();
-            Assert.Equal(DeviceScannerState.Connected, connecting.Result);
+            Assert.Equal(DeviceScannerState.Connected, await connecting);
         }
 
         [Fact]
-        public void ConnectionErrorShowsADialogThenRetries()
+        public async Task ConnectionErrorShowsADialogThenRetries()
         {
             Environment.SetEnvironmentVariable("BLUETOOTH_DEVICES", $"CS3070 test=127.0.0.1:{Service.FreePort()}");
             var connecting = manager.ConnectAsync("CS3070");
@@ -173,7 +173,7 @@ namespace Picking.Tests
             Answer("");
 
             scanner.WaitConnected();
-            Assert.Equal(DeviceScannerState.Connected, connecting.Result);
+            Assert.Equal(DeviceScannerState.Connected, await connecting);
         }
 
         [Fact]
