@@ -2,6 +2,7 @@
 // beside the queue of operations not yet pushed.
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.Data.Sqlite;
 
@@ -26,8 +27,8 @@ namespace Microsoft.WindowsAzure.MobileServices.SQLiteStore
             await ExecuteAsync("CREATE TABLE IF NOT EXISTS __operations (sequence INTEGER PRIMARY KEY AUTOINCREMENT, tableName TEXT NOT NULL, itemId TEXT NOT NULL, kind TEXT NOT NULL)");
         }
 
-        internal Task UpsertAsync(string table, string id, string json)
-            => ExecuteAsync($"INSERT OR REPLACE INTO \"{table}\" (id, json) VALUES ($p0, $p1)", id, json);
+        internal Task UpsertAsync(string table, params (string Id, string Json)[] items)
+            => ExecuteManyAsync($"INSERT OR REPLACE INTO \"{table}\" (id, json) VALUES ($p0, $p1)", items.Select(i => new object[] { i.Id, i.Json }));
 
         internal Task PurgeAsync(string table) => ExecuteAsync($"DELETE FROM \"{table}\"");
 
@@ -58,11 +59,19 @@ namespace Microsoft.WindowsAzure.MobileServices.SQLiteStore
 
         internal Task DeleteOperationAsync(long sequence) => ExecuteAsync("DELETE FROM __operations WHERE sequence = $p0", sequence);
 
-        private async Task ExecuteAsync(string sql, params object[] values)
+        private Task ExecuteAsync(string sql, params object[] values) => ExecuteManyAsync(sql, new[] { values });
+
+        /// <summary>
+        /// Runs the statement once for each row of values, all in one transaction.
+        /// </summary>
+        private async Task ExecuteManyAsync(string sql, IEnumerable<object[]> rows)
         {
             using var connection = new SqliteConnection(connectionString);
             await connection.OpenAsync();
-            await Command(connection, sql, values).ExecuteNonQueryAsync();
+            using var transaction = connection.BeginTransaction();
+            foreach (var values in rows)
+                await Command(connection, sql, values).ExecuteNonQueryAsync();
+            transaction.Commit();
         }
 
         private async Task<List<object[]>> QueryAsync(string sql, params object[] values)

@@ -99,8 +99,10 @@ namespace Microsoft.WindowsAzure.MobileServices.Sync
         {
             var item = JObject.FromObject(instance);
             if (string.IsNullOrEmpty((string)item["Id"]))
+            {
                 item["Id"] = Guid.NewGuid().ToString();
-            JsonConvert.PopulateObject(item.ToString(), instance);
+                JsonConvert.PopulateObject(item.ToString(), instance);
+            }
             await WriteAsync(item, "insert");
         }
 
@@ -109,7 +111,7 @@ namespace Microsoft.WindowsAzure.MobileServices.Sync
         private async Task WriteAsync(JObject item, string operation)
         {
             var store = await context.Store;
-            await store.UpsertAsync(name, (string)item["Id"], item.ToString());
+            await store.UpsertAsync(name, ((string)item["Id"], item.ToString()));
             await store.EnqueueAsync(name, (string)item["Id"], operation);
         }
 
@@ -121,14 +123,13 @@ namespace Microsoft.WindowsAzure.MobileServices.Sync
         public IMobileServiceTableQuery<T> Where(Expression<Func<T, bool>> predicate) => new Query(this, predicate.Compile());
 
         /// <summary>
-        /// Reads the service's table and keeps each item locally, replacing the local copy.
+        /// Reads the service's table and keeps each item locally, replacing the local copy, in one transaction.
         /// </summary>
         public async Task PullAsync()
         {
             var items = await client.SendAsync(HttpMethod.Get, $"tables/{name}");
             var store = await context.Store;
-            foreach (var item in items)
-                await store.UpsertAsync(name, (string)item["Id"], item.ToString(Formatting.None));
+            await store.UpsertAsync(name, items.Select(item => ((string)item["Id"], item.ToString(Formatting.None))).ToArray());
         }
 
         public async Task PurgeAsync() => await (await context.Store).PurgeAsync(name);

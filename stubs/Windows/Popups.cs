@@ -20,14 +20,11 @@ namespace Windows.UI.Popups
         {
             Label = label;
             Invoked = action;
-            Id = commandId;
         }
 
         public string Label { get; }
 
         public UICommandInvokedHandler Invoked { get; }
-
-        public object Id { get; }
     }
 
     public class MessageDialog

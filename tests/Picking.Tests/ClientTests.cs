@@ -148,13 +148,15 @@ namespace Picking.Tests
             Clear();
         }
 
-        [Fact]
-        public async Task DeviceNotFoundShowsADialogThenRetries()
+        /// <summary>
+        /// Connects with the devices given, expects the dialog, then pairs the scanner and answers: the retry connects.
+        /// </summary>
+        private async Task ShowsTheDialogThenRetries(string devices, string dialog)
         {
-            Environment.SetEnvironmentVariable("BLUETOOTH_DEVICES", "Altro=127.0.0.1:1");
+            Environment.SetEnvironmentVariable("BLUETOOTH_DEVICES", devices);
             var connecting = manager.ConnectAsync("CS3070");
 
-            WaitForLine("[dialog] Device non trovato: Impossibile accoppiare il device. Controlla che sia accesso e riprova.");
+            WaitForLine(dialog);
             scanner.Pair();
             Answer("");
 
@@ -163,18 +165,12 @@ namespace Picking.Tests
         }
 
         [Fact]
-        public async Task ConnectionErrorShowsADialogThenRetries()
-        {
-            Environment.SetEnvironmentVariable("BLUETOOTH_DEVICES", $"CS3070 test=127.0.0.1:{Service.FreePort()}");
-            var connecting = manager.ConnectAsync("CS3070");
+        public Task DeviceNotFoundShowsADialogThenRetries()
+            => ShowsTheDialogThenRetries("Altro=127.0.0.1:1", "[dialog] Device non trovato: Impossibile accoppiare il device. Controlla che sia accesso e riprova.");
 
-            WaitForLine("[dialog] Impossibile stabilire la connessione: Errore durante il tentativo di connessione.");
-            scanner.Pair();
-            Answer("");
-
-            scanner.WaitConnected();
-            Assert.Equal(DeviceScannerState.Connected, await connecting);
-        }
+        [Fact]
+        public Task ConnectionErrorShowsADialogThenRetries()
+            => ShowsTheDialogThenRetries($"CS3070 test=127.0.0.1:{Service.FreePort()}", "[dialog] Impossibile stabilire la connessione: Errore durante il tentativo di connessione.");
 
         [Fact]
         public async Task BluetoothOffOpensTheBluetoothSettings()

@@ -14,12 +14,12 @@ namespace PickingManager.Common
         private readonly Dictionary<string, object> pageState = new Dictionary<string, object>();
         private object navigationParameter;
 
+        /// <summary>
+        /// One helper serves one page, so the state it keeps is that page's.
+        /// </summary>
         public NavigationHelper(Page page)
         {
-            this.Page = page;
         }
-
-        private Page Page { get; set; }
 
         public event LoadStateEventHandler LoadState;
 
