@@ -245,7 +245,7 @@ namespace Windows.Devices.Bluetooth.Rfcomm
         public static RfcommServiceId SerialPort { get; } = new RfcommServiceId();
     }
 
-    public sealed class RfcommDeviceService
+    public sealed class RfcommDeviceService : IDisposable
     {
         public HostName ConnectionHostName { get; private set; }
 
@@ -260,6 +260,13 @@ namespace Windows.Devices.Bluetooth.Rfcomm
         {
             var address = deviceId.Split(':');
             return Task.FromResult(new RfcommDeviceService { ConnectionHostName = new HostName(address[0]), ConnectionServiceName = address[1] });
+        }
+
+        /// <summary>
+        /// Holds no device: the socket alone carries the link.
+        /// </summary>
+        public void Dispose()
+        {
         }
     }
 }

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using GalaSoft.MvvmLight.Ioc;
+using GalaSoft.MvvmLight.Messaging;
 using PickingClient.Services.Bluetooth;
 using PickingClient.ViewModels;
 using PickingManager.Services;
@@ -12,7 +13,7 @@ using static Picking.Tests.Harness;
 
 namespace Picking.Tests
 {
-    public class ClientTests
+    public class ClientTests : IDisposable
     {
         private readonly Service service = new Service();
         private readonly Scanner scanner = new Scanner();
@@ -21,6 +22,8 @@ namespace Picking.Tests
         {
             scanner.Pair();
         }
+
+        public void Dispose() => service.Dispose();
 
         /// <summary>
         /// Starts the client with the catalogue on the service and waits until it is counted and the scanner linked.
@@ -88,6 +91,26 @@ namespace Picking.Tests
 
             scanner.Send("800001");
             WaitFor(() => viewModel.Orders.SingleOrDefault()?.Quantity == 1, "a new order row");
+
+            service.Dispose();
+            await OnUI(() => viewModel.ConfirmOrderCommand.Execute(null));
+            WaitFor(() => Output.Contains("[dialog] Errore: "), "the error");
+            Answer("");
+            WaitFor(() => !viewModel.IsBusy, "the end of the confirmation");
+            Assert.Equal(1, viewModel.Orders.Single().Quantity);
+        }
+
+        [Fact]
+        public void StartWithTheServiceDownShowsTheErrorAndLinksTheScanner()
+        {
+            service.Dispose();
+            var viewModel = (MainViewModel)Start(PickingClient.Program.Main).DataContext;
+
+            WaitFor(() => Output.Contains("[dialog] Errore: "), "the error");
+            Answer("");
+            scanner.WaitConnected();
+            WaitFor(() => !viewModel.IsBusy, "the local count");
+            Assert.Equal(0, viewModel.ArticlesCount);
         }
 
         [Fact]
@@ -140,12 +163,14 @@ namespace Picking.Tests
     public class ScannerLinkTests
     {
         private readonly Scanner scanner = new Scanner();
-        private readonly BluetoothManager manager = new BluetoothManager(
-            new BluetoothBarcodeReader(1, true, ByteOrder.LittleEndian, InputStreamOptions.None), new DialogMessageService());
+        private readonly BluetoothBarcodeReader reader = new BluetoothBarcodeReader(1, true, ByteOrder.LittleEndian, InputStreamOptions.None);
+        private readonly BluetoothManager manager;
 
         public ScannerLinkTests()
         {
             Clear();
+            Messenger.Reset();
+            manager = new BluetoothManager(reader, new DialogMessageService());
         }
 
         /// <summary>
@@ -192,6 +217,36 @@ namespace Picking.Tests
 
             scanner.WaitConnected();
             WaitFor(() => manager.DeviceState == DeviceScannerState.Connected, "the reconnection");
+        }
+
+        [Fact]
+        public async Task ConnectingAgainKeepsTheNewLink()
+        {
+            string code = null;
+            Messenger.Default.Register<NotificationMessage<string>>(this, m => code = m.Content);
+            scanner.Pair();
+            await manager.ConnectAsync("CS3070");
+            scanner.WaitConnected();
+
+            var again = manager.ConnectAsync("CS3070");
+            scanner.WaitConnected();
+            scanner.Send("800001");
+
+            WaitFor(() => code == "800001", "the code on the new link");
+            Assert.Equal(DeviceScannerState.Connected, await again);
+            Assert.False(scanner.ConnectsWithin(1000), "The app connected a third time.");
+        }
+
+        [Fact]
+        public async Task ADisposedReaderDoesNotReconnect()
+        {
+            scanner.Pair();
+            await manager.ConnectAsync("CS3070");
+            scanner.WaitConnected();
+
+            reader.Dispose();
+
+            Assert.False(scanner.ConnectsWithin(1000), "The disposed reader reconnected.");
         }
     }
 }

@@ -167,7 +167,9 @@ namespace Picking.Tests
 
         public void Pair() => Environment.SetEnvironmentVariable("BLUETOOTH_DEVICES", Device);
 
-        public void WaitConnected() => Assert.True(accepted.TryTake(out connection, 20000), "The app did not connect to the scanner.");
+        public void WaitConnected() => Assert.True(ConnectsWithin(20000), "The app did not connect to the scanner.");
+
+        public bool ConnectsWithin(int milliseconds) => accepted.TryTake(out connection, milliseconds);
 
         public void Send(string code) => connection.GetStream().Write(Encoding.UTF8.GetBytes(code + "\r"));
 

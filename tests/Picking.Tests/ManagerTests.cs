@@ -60,6 +60,18 @@ namespace Picking.Tests
             Assert.Null(viewModel.SelectedOrder);
             Assert.Equal(new[] { "A" }, service.Get("Order").Select(o => (string)o["ArticleName"]));
             Assert.Equal(new[] { "A" }, await Load(viewModel.Orders, 10));
+
+            orders = viewModel.Orders;
+            service.Dispose();
+            await OnUI(() =>
+            {
+                viewModel.SelectedOrder = ((IEnumerable<Order>)orders).First();
+                viewModel.DeleteOrderCommand.Execute(null);
+            });
+
+            WaitFor(() => Output.Contains("[dialog] Errore: "), "the error");
+            Answer("");
+            WaitFor(() => viewModel.Orders != orders && !viewModel.IsBusy, "the reload");
         }
 
         [Fact]

@@ -93,7 +93,17 @@ namespace PickingClient.ViewModels
                     // Offline, the count comes from whatever the local table already holds, so
                     // barcode lookups keep working on the cached catalogue.
                     if (IsOnline)
-                        await articlesTable.PullAsync();
+                    {
+                        try
+                        {
+                            await articlesTable.PullAsync();
+                        }
+                        catch (Exception ex)
+                        {
+                            // A failed pull falls back to the local table, as when offline.
+                            await dialogService.ShowAsync(ex.Message, "Errore");
+                        }
+                    }
                     SoundPlayer.Play("Tick.wav");
                     var items = await articlesTable.ReadAsync();
                     ArticlesCount = items.Count();
@@ -109,17 +119,26 @@ namespace PickingClient.ViewModels
             ConfirmOrderCommand = new AutoRelayCommand(async () =>
                 {
                     IsBusy = true;
-                    // Pushing the local inserts and updates comes first, so the server already
-                    // holds the picked quantities when the hub confirmation arrives; if the push
-                    // throws, the later steps never run and the local order is kept.
-                    await client.SyncContext.PushAsync();
-                    await orderHub.Invoke("ConfirmOrder");
-                    // The purge clears only the local copy, after the push and the confirmation;
-                    // purging first would drop counts the server has not received.
-                    await ordersTable.PurgeAsync();
-                    Orders = new List<Order>();
-                    IsBusy = false;
-                    await dialogService.ShowAsync("Dati dell'ordine caricati sul servizio.", "Conferma ordine");
+                    try
+                    {
+                        // Pushing the local inserts and updates comes first, so the server already
+                        // holds the picked quantities when the hub confirmation arrives; if the push
+                        // or the confirmation throws, the later steps never run, the local order is
+                        // kept and the error is shown.
+                        await client.SyncContext.PushAsync();
+                        await orderHub.Invoke("ConfirmOrder");
+                        // The purge clears only the local copy, after the push and the confirmation;
+                        // purging first would drop counts the server has not received.
+                        await ordersTable.PurgeAsync();
+                        Orders = new List<Order>();
+                        IsBusy = false;
+                        await dialogService.ShowAsync("Dati dell'ordine caricati sul servizio.", "Conferma ordine");
+                    }
+                    catch (Exception ex)
+                    {
+                        IsBusy = false;
+                        await dialogService.ShowAsync(ex.Message, "Errore");
+                    }
                 });
 
             // The notification is also cast to GenericMessage<string>, so a "BarcodeRead" message
@@ -151,7 +170,15 @@ namespace PickingClient.ViewModels
                 // reconnect does not start the connection a second time.
                 if (hubConnection.State == ConnectionState.Disconnected)
                 {
-                    await hubConnection.Start();
+                    try
+                    {
+                        await hubConnection.Start();
+                    }
+                    catch
+                    {
+                        // The connection stays disconnected and is started again on the next
+                        // activation or network change; a confirmation meanwhile shows the error.
+                    }
                 }
             }
         }

@@ -138,7 +138,7 @@ namespace PickingManager.Common
                 //
                 IEnumerable<KeyValuePair<string, object>> registration =
                     from parameter in this.PageParameters
-                    where parameter.Key is Type &&
+                    where parameter.Key == this.GetType().FullName &&
                         object.ReferenceEquals(parameter.Value, this)
                     select parameter;
 

@@ -64,11 +64,19 @@ namespace PickingManager.ViewModels
             {
                 IsBusy = true;
 
-                // Delete the order from the table
-                await ordersTable.DeleteAsync(selectedOrder);
+                try
+                {
+                    // Delete the order from the table
+                    await ordersTable.DeleteAsync(selectedOrder);
 
-                // Since order has been deleted then the selected order is null
-                SelectedOrder = null;
+                    // Since order has been deleted then the selected order is null
+                    SelectedOrder = null;
+                }
+                catch (Exception ex)
+                {
+                    // The order is kept; the reload below shows what the server holds.
+                    await dialogService.ShowAsync(ex.Message, "Errore");
+                }
 
                 // Call refresh to update the UI
                 RefreshOrders();

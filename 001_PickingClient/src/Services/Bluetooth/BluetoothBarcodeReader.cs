@@ -116,12 +116,26 @@ namespace PickingClient.Services.Bluetooth
                 try
                 {
 
+                    // A reconnect releases the earlier service, socket and reader rather than
+                    // leaving them open.
+                    if (service != null)
+                    {
+                        service.Dispose();
+                    }
+
                     service = await RfcommDeviceService.FromIdAsync(deviceID.Id);
 
-                    // A reconnect replaces the earlier socket rather than leaving it open.
                     if (socket != null)
                     {
+                        // Marked closed first, so the failure of the earlier read loop is not
+                        // reported as a disconnect of the new link.
+                        SocketClose = true;
                         socket.Dispose();
+                    }
+
+                    if (reader != null)
+                    {
+                        reader.Dispose();
                     }
 
                     socket = new StreamSocket();
@@ -164,6 +178,9 @@ namespace PickingClient.Services.Bluetooth
         /// </summary>
         private async void StartReaderAsync(bool useEndLine)
         {
+            // The pass keeps the reader it started with, so the failure of a reader that a
+            // reconnect has since replaced is not reported.
+            var reader = this.reader;
             try
             {
                 var bytes = await reader.LoadAsync(SizeBuffer);
@@ -201,7 +218,7 @@ namespace PickingClient.Services.Bluetooth
             {
                 // Errors that follow a deliberate or earlier close are ignored, so one failure is
                 // reported once.
-                if (!SocketClose)
+                if (!SocketClose && reader == this.reader)
                     SocketError(ex.Message);
 
             }
@@ -258,6 +275,10 @@ namespace PickingClient.Services.Bluetooth
 
         public void Dispose()
         {
+            // Marked closed first, so the failure of the running read loop is not reported as a
+            // disconnect.
+            SocketClose = true;
+
             try
             {
                 if (reader != null)
@@ -280,6 +301,12 @@ namespace PickingClient.Services.Bluetooth
                 {
                     socket.Dispose();
                     socket = null;
+                }
+
+                if (service != null)
+                {
+                    service.Dispose();
+                    service = null;
                 }
             }
             catch
