@@ -57,7 +57,7 @@ namespace PickingManager.Common
         {
             // Loaded fires after the page is in the visual tree, so Frame and PageParameters can
             // be read there.
-            this.Loaded += this.LayoutAwarePage_Loaded;
+            this.Loaded += this.BasicPage_Loaded;
         }
 
         /// <summary>
@@ -205,7 +205,7 @@ namespace PickingManager.Common
             this.NavigationHelper.OnSuspending(e);
         }
 
-        private void LayoutAwarePage_Loaded(object sender, RoutedEventArgs e)
+        private void BasicPage_Loaded(object sender, RoutedEventArgs e)
         {
             // The property is read twice and rebuilds its query each time; both paths simply
             // return.

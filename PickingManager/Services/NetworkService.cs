@@ -43,10 +43,10 @@ namespace PickingManager.Services
         {
             get
             {
-                var con = NetworkInformation.GetInternetConnectionProfile();
+                var profile = NetworkInformation.GetInternetConnectionProfile();
                 // No profile means offline; limited or constrained access also counts as offline.
-                var result = (con != null)
-                    && (con.GetNetworkConnectivityLevel() == NetworkConnectivityLevel.InternetAccess);
+                var result = (profile != null)
+                    && (profile.GetNetworkConnectivityLevel() == NetworkConnectivityLevel.InternetAccess);
                 return result;
             }
         }

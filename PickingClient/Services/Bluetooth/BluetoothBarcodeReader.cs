@@ -109,9 +109,9 @@ namespace PickingClient.Services.Bluetooth
 
             // Matches by name prefix, and the first match wins when several paired devices share
             // it.
-            var deviceID = devices.Where(d => d.Name.StartsWith(deviceName)).FirstOrDefault();
+            var device = devices.Where(d => d.Name.StartsWith(deviceName)).FirstOrDefault();
 
-            if (deviceID != null)
+            if (device != null)
             {
                 try
                 {
@@ -123,7 +123,7 @@ namespace PickingClient.Services.Bluetooth
                         service.Dispose();
                     }
 
-                    service = await RfcommDeviceService.FromIdAsync(deviceID.Id);
+                    service = await RfcommDeviceService.FromIdAsync(device.Id);
 
                     if (socket != null)
                     {
@@ -188,16 +188,16 @@ namespace PickingClient.Services.Bluetooth
                 if (bytes != 0)
                 {
 
-                    var readerCode = reader.ReadString(bytes);
+                    var chunk = reader.ReadString(bytes);
 
                     if (useEndLine)
                     {
-                        this.readerCode += readerCode;
+                        this.readerCode += chunk;
 
                         // The check is made on this chunk only, so a code is complete only when a
                         // chunk ends in a carriage return; a "\r" in mid-chunk stays inside the
                         // stored text.
-                        if (readerCode.EndsWith("\r"))
+                        if (chunk.EndsWith("\r"))
                         {
                             this.readerCode = this.readerCode.TrimEnd('\r');
                             RaiseOnDataReceived(this.readerCode);
@@ -208,7 +208,7 @@ namespace PickingClient.Services.Bluetooth
                     }
                     else
                     {
-                        RaiseOnDataReceived(readerCode);
+                        RaiseOnDataReceived(chunk);
                         StartReaderAsync(false);
                     }
                 }

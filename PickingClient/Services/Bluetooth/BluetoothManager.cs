@@ -22,12 +22,12 @@ namespace PickingClient.Services.Bluetooth
         {
             this.deviceScanner = deviceScanner;
             this.dialogService = dialogService;
-            CreateCommands();
+            SubscribeToScanner();
         }
 
         private string slaveDevice;
 
-        private void CreateCommands()
+        private void SubscribeToScanner()
         {
 
             // Each code is broadcast as a "BarcodeRead" message, so listeners need no reference to
