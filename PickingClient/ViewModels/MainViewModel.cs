@@ -70,7 +70,7 @@ namespace PickingClient.ViewModels
                 // The task is not awaited, so the constructor returns before the store is ready,
                 // and the pull and reads started just below can run against a context that is
                 // still initializing.
-                var _t_ = client.SyncContext.InitializeAsync(store);
+                _ = client.SyncContext.InitializeAsync(store);
             }
             articlesTable = client.GetSyncTable<Article>();
             ordersTable = client.GetSyncTable<Order>();
@@ -141,13 +141,11 @@ namespace PickingClient.ViewModels
                     }
                 });
 
-            // The notification is also cast to GenericMessage<string>, so a "BarcodeRead" message
-            // must be sent as a type deriving from both for the cast to succeed.
             MessengerInstance.Register<NotificationMessage<string>>(this, async message =>
                 {
                     if (message.Notification == "BarcodeRead")
                     {
-                        var article = await GetArticleFromBarcodeAsync(((GenericMessage<string>)message).Content);
+                        var article = await GetArticleFromBarcodeAsync(message.Content);
                         if (article == null)
                         {
                             SoundPlayer.Play("Error.wav");

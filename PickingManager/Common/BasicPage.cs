@@ -127,9 +127,7 @@ namespace PickingManager.Common
         /// Retrieves the key used to retrieve and persist view state in association with navigation,
         /// if one was specified.
         /// </summary>
-        protected
-        string
-        ViewStateKey
+        protected string ViewStateKey
         {
             get
             {
@@ -145,7 +143,7 @@ namespace PickingManager.Common
                 if (registration.Any())
                 {
                     // Only the first match counts when several back-stack entries qualify.
-                    return registration.First().Key.ToString();
+                    return registration.First().Key;
                 }
 
                 return null;
@@ -168,10 +166,9 @@ namespace PickingManager.Common
                     return null;
                 }
 
-                Frame frame = (Frame)this.Frame;
                 // Only back-stack entries of this page's own type are returned, keyed by its full
                 // type name, e.g. two earlier visits give two pairs.
-                return from entry in frame.BackStack
+                return from entry in this.Frame.BackStack
                        where entry.SourcePageType == this.GetType()
                        select new KeyValuePair<string, object>(entry.SourcePageType.FullName, entry.Parameter);
             }

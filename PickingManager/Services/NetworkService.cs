@@ -45,9 +45,8 @@ namespace PickingManager.Services
             {
                 var profile = NetworkInformation.GetInternetConnectionProfile();
                 // No profile means offline; limited or constrained access also counts as offline.
-                var result = (profile != null)
+                return (profile != null)
                     && (profile.GetNetworkConnectivityLevel() == NetworkConnectivityLevel.InternetAccess);
-                return result;
             }
         }
     }

@@ -40,10 +40,7 @@ namespace PickingManager.Services
             // stays empty.
             uriBuilder.Query = string.Join("&", queryParams.Where(p => p.Length > 0));
             request.RequestUri = uriBuilder.Uri;
-            var response = await base.SendAsync(request, cancellationToken);
-            var content = await response.Content.ReadAsStringAsync();
-
-            return response;
+            return await base.SendAsync(request, cancellationToken);
         }
     }
 }

@@ -52,7 +52,6 @@ namespace PickingClient.Services.Bluetooth
         public async Task<DeviceScannerState> ConnectAsync(string slaveDevice)
         {
             this.slaveDevice = slaveDevice;
-            string slave = $"({slaveDevice})";
 
             DeviceScannerState deviceScannerStatus = await deviceScanner.ConnectAsync(slaveDevice);
 
@@ -67,7 +66,7 @@ namespace PickingClient.Services.Bluetooth
             {
                 await dialogService.ShowAsync(
                       "Impossibile accoppiare il device. Controlla che sia accesso e riprova.",
-                      $"Device non trovato",
+                      "Device non trovato",
                       0,
                       new Command[] {});
 
@@ -78,7 +77,7 @@ namespace PickingClient.Services.Bluetooth
             {
                 await dialogService.ShowAsync(
                    "Errore durante il tentativo di connessione.",
-                   $"Impossibile stabilire la connessione",
+                   "Impossibile stabilire la connessione",
                    0,
                    new Command[] { } );
 
